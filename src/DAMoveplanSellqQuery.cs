@@ -1,0 +1,85 @@
+using System;
+using System.Data.SqlClient;
+using Cloud.Public;
+using Cloud.Public.Entity;
+
+
+namespace RENVAREX.FormQuery.DataAccess
+{
+    /// <summary>
+    /// 订制类-调拨计划单销售版查询
+    /// </summary>
+    public class DAMoveplanSellqQuery
+    {
+        /// <summary>
+        /// Builds the sales-version transfer plan list (d_type 1) and returns the temporary table
+        /// name.
+        /// </summary>
+        public String GetMianTable(DbBase db, CloudParamEntity p)
+        {
+            SqlBuilderEntity build = new SqlBuilderEntity(db, p);
+            
+            // dfcynums is the plan quantity minus mvfc_nums from u_form_refsub, with nulls counted
+            // as 0. dfnums itself stays null when there is no reference row.
+            build.AppendLine(@"SELECT ROW_NUMBER()OVER (ORDER BY a.crdate DESC ) system_xuhao, ufr.mvfc_nums AS dfnums ,
+                                        ( isnull(a.znums,0) - isnull(ufr.mvfc_nums,0) ) AS dfcynums,
+                                        b.depotid AS setdepotid,
+                                        b.s_name AS setdepot_name,
+                                        c.depotid AS depotid,
+                                        a.*,
+                                        c.s_name AS depot_name
+                                        --,a.znums,a.spsums,a.ov_sure,a.ov_date,a.salestype,a.cr_name,a.cr_date,
+                                        -- a.chk_name,a.chk_date,a.sure_name,a.sure_date,a.bill,a.comment,f.wms_name
+                                        --固定临时表使用方法
+                                        into @@temptable
+                                        FROM dbo.u_moveplan a
+                                        INNER JOIN dbo.b_depot b ON a.setdepot_id=b.id
+                                        INNER JOIN dbo.b_depot c ON a.depot_id=c.id
+                                        LEFT JOIN dbo.u_form_refsub AS ufr ON ufr.code = a.id 
+                                        LEFT JOIN dbo.u_form_ref d ON a.id = d.code 
+                                        LEFT JOIN dbo.view_wms_states f ON f.wms_states = a.wms_states
+                                        WHERE a.d_type = 1 ");
+
+            //单据状态
+            String n = p.Get("filter_states").Value;
+            // States are reduced to integers before they are placed in the SQL.
+            build.AppendLine(String.Format("and a.states in({0})", FilterHelper.ToIntList(n)));
+            // filter_datetype 0, 1 or 2 selects the creation, check or confirmation date. Other
+            // values leave the date unfiltered.
+            if (p.Get("filter_datetype").AsInt32 == 0)
+            {
+                build.AppendLine("and a.cr_date between @begdate and @enddate");
+            }
+            if (p.Get("filter_datetype").AsInt32 == 1)
+            {
+                build.AppendLine(" and a.chk_date between @begdate and @enddate");
+            }
+            if (p.Get("filter_datetype").AsInt32 == 2)
+            {
+                build.AppendLine(" and a.sure_date between @begdate and @enddate");
+            }
+            // When filter_cr_user is present, only plans created by the current user are listed.
+            if (p.CheckParameter("filter_cr_user"))
+            {
+                build.AppendLine(" and a.cr_name = @username");
+            }
+            //参数验证
+            build.AppendLine(" and a.setdepot_id in(select id from ##power@setdpt t1 where t1.selection=1 and t1.access=1)");
+            // Rows need both the sending and the receiving warehouse to be permitted.
+            build.AppendLine(" and a.depot_id in(select id from ##power@getdpt t2 where t2.selection=1 and t2.access=1)");
+            // A plan is kept only when one of its styles is selected and accessible.
+            build.AppendLine(" and a.id in(select code from dbo.u_moveplanstyle t1,##power@sty t2 where t1.style_id=t2.id and t2.selection=1 and t2.access=1)");
+
+            //执行
+            
+            build.Execute(new
+            {
+                begdate = p.Get("filter_begdate").Value,
+                enddate = p.Get("filter_enddate").Value,
+                username = p.UserName,
+            });
+
+            return build.TableName;
+        }
+    }
+}
