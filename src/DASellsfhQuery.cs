@@ -89,11 +89,11 @@ namespace RENVAREX.FormQuery.DataAccess
             // Uses u_sellstyle, so style permission matches DASellfhQuery.
             sb.AppendLine(" and a.id in(select code from dbo.u_sellstyle t1,##power@sty t2 where t1.style_id=t2.id and t2.selection=1 and t2.access=1)");
 
-            //这里参数对应文本框@filter_begdate--@filter_enddate
+            //这里@begdate--@enddate对应文本框filter_begdate--filter_enddate
             sb.Execute(new
             {
-                filter_begdate = p.Get("filter_begdate").Value,
-                filter_enddate = p.Get("filter_enddate").Value,
+                begdate = p.Get("filter_begdate").Value,
+                enddate = p.Get("filter_enddate").Value,
                 filter_search_text = p.Get("filter_search_text").Value,
                 username = p.UserName
             });
