@@ -79,6 +79,14 @@ namespace FormQuery.Tests
         }
 
         /// <summary>
+        /// The forms that take filter_states as an IN list.
+        /// </summary>
+        public static IEnumerable<object[]> StatesListForms
+        {
+            get { return Forms.Where(row => (string)row[0] != "DAMsellSellqQuery"); }
+        }
+
+        /// <summary>
         /// The forms whose states pass through SqlFilterHelper, which strips quotes.
         /// </summary>
         private static readonly string[] QuotedStatesForms = { "DAOutindentQuery", "DAOutindentsetQuery", "DAOutindentsqQuery",
@@ -180,13 +188,9 @@ namespace FormQuery.Tests
         /// Only integers reach the IN list; SqlFilterHelper also takes quoted ones.
         /// </summary>
         [Theory]
-        [MemberData(nameof(Forms))]
+        [MemberData(nameof(StatesListForms))]
         public void StatesListKeepsOnlyIntegers(string form, string method)
         {
-            if (form == "DAMsellSellqQuery")
-            {
-                return;
-            }
             List<int> all = Ids(form, method);
             List<int> listed = Ids(form, method, "filter_states= 1 ,x,'2'");
             Assert.Equal(QuotedStatesForms.Contains(form) ? all : all.Where(id => id % 10 != 2), listed);
