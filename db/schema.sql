@@ -1,4 +1,4 @@
--- The tables and the view that the list forms read, in schema dbo. No rows: the data are the user's.
+-- The tables that the list forms read, in schema dbo. No rows: the data are the user's.
 create schema if not exists dbo;
 
 create table if not exists dbo.b_clothing (
@@ -489,6 +489,13 @@ create table if not exists dbo.u_tmtake (
     update_name varchar
 );
 
--- The WMS state names; no state is defined here.
-create or replace view dbo.view_wms_states as
-    select cast(null as int) as wms_states, cast(null as varchar) as wms_name where false;
+-- The WMS state names, filled by the user; a table in place of the view that earlier runs made.
+do $$ begin
+    if exists (select 1 from pg_views where schemaname = 'dbo' and viewname = 'view_wms_states') then
+        drop view dbo.view_wms_states;
+    end if;
+end $$;
+create table if not exists dbo.view_wms_states (
+    wms_name varchar,
+    wms_states int
+);

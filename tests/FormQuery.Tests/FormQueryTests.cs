@@ -23,7 +23,7 @@ namespace FormQuery.Tests
         /// <summary>
         /// Every list form: its documents for states 0,1,2 and the dates of 2026, newest first (the
         /// stock counts have no store to shut out 3 and 8), and one column that it computes, with
-        /// NULL as an empty value.
+        /// NULL as an empty value; where it lists wms_name, only document 1 has one.
         /// </summary>
         public static TheoryData<string, string, string, string, string> ListForms = new TheoryData<string, string, string, string, string>
         {
@@ -126,6 +126,10 @@ namespace FormQuery.Tests
             if (column != null)
             {
                 Assert.Equal(values, string.Join(",", table.Rows.Cast<DataRow>().Select(row => row[column])));
+            }
+            if (table.Columns.Contains("wms_name"))
+            {
+                Assert.All(table.Rows.Cast<DataRow>(), row => Assert.Equal(Convert.ToInt32(row["id"]) % 10 == 1 ? "picked" : "", row["wms_name"].ToString()));
             }
         }
 

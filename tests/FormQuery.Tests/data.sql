@@ -8,7 +8,7 @@ end $$;
 -- Document n of d_type t has id 10 * t + n. Documents 1 and 2 are listed; each of 3 to 9 is shut out
 -- by one rule: 3 and 8 by the ordering store or supplier, 4 and 9 by the depot, 5 by its styles,
 -- 6 by its state, 7 by its creation date. Only 2 is not clerk1's. chk_date is in 2026 for 2, 6
--- and 7, sure_date in 2025 for 2 and 6.
+-- and 7, sure_date in 2025 for 2 and 6. Only 1 has a WMS state, 3, named picked.
 create temp table doc as
 select n, t as d_type, 10 * t + n as id, 'D00' || n as code, 'CZ' || n as cz_code, 'BL' || n as bill,
     'CM' || n as comment, s as setdepot_id, s as supplier_id,
@@ -19,7 +19,7 @@ select n, t as d_type, 10 * t + n as id, 'D00' || n as code, 'CZ' || n as cz_cod
     case when n in (2, 6) then timestamp '2025-06-03' else timestamp '2026-06-03' end as sure_date,
     timestamp '2026-01-01' + (10 * t + n) * interval '1 hour' as crdate,
     case n when 2 then 'clerk2' else 'clerk1' end as cr_name,
-    10 * n as znums, case n when 1 then 0 else 1 end as get_sure
+    10 * n as znums, case n when 1 then 0 else 1 end as get_sure, case n when 1 then 3 end as wms_states
 from generate_series(1, 9) n, generate_series(0, 5) t,
     lateral (select case n when 2 then 2 when 3 then 3 when 8 then 4 else 1 end as s) s;
 
@@ -62,6 +62,7 @@ from unnest(array['setdpt', 'getdpt', 'dpt', 'supp', 'sty']) kind, generate_seri
 insert into dbo.b_depot (id, depotid, s_name, merchant_id) select id, 'DP' || id, 'Depot ' || id, 1 from generate_series(1, 4) id;
 insert into dbo.b_supplier (id, supplierid, s_name) select id, 'SP' || id, 'Supplier ' || id from generate_series(1, 4) id;
 insert into dbo.b_merchant (id, merchantid, s_name) values (1, 'M1', 'Merchant 1');
+insert into dbo.view_wms_states (wms_states, wms_name) values (3, 'picked');
 
 -- What document 1 of each d_type has done: 4 of 10 in every step, and linked documents of 4 (a
 -- transfer plan of 25 for transfer 1).
