@@ -28,19 +28,7 @@ namespace FormQuery.Example
         {
             using (DbBase db = new DbBase(ConnectionString))
             {
-                CloudParamEntity p = new CloudParamEntity();
-                for (int i = 2; i < args.Length; i++)
-                {
-                    if (args[i] == "--user")
-                    {
-                        p.UserName = args[++i];
-                    }
-                    else
-                    {
-                        int equals = args[i].IndexOf('=');
-                        p.Add(args[i].Substring(0, equals), args[i].Substring(equals + 1));
-                    }
-                }
+                CloudParamEntity p = ReadParams(args.Skip(2).ToArray());
                 DataTable table;
                 try
                 {
@@ -58,6 +46,27 @@ namespace FormQuery.Example
                 }
                 return 0;
             }
+        }
+
+        /// <summary>
+        /// The form's fields from name=value arguments, and the user after --user.
+        /// </summary>
+        public static CloudParamEntity ReadParams(string[] args)
+        {
+            CloudParamEntity p = new CloudParamEntity();
+            for (int i = 0; i < args.Length; i++)
+            {
+                if (args[i] == "--user")
+                {
+                    p.UserName = args[++i];
+                }
+                else
+                {
+                    int equals = args[i].IndexOf('=');
+                    p.Add(args[i].Substring(0, equals), args[i].Substring(equals + 1));
+                }
+            }
+            return p;
         }
 
         /// <summary>

@@ -4,7 +4,6 @@ using System.Data;
 using System.IO;
 using System.Linq;
 using Cloud.Public;
-using Cloud.Public.Entity;
 using FormQuery.Example;
 using Xunit;
 
@@ -101,14 +100,8 @@ namespace FormQuery.Tests
             using (DbBase db = new DbBase(Program.ConnectionString))
             {
                 db.GetDataTable(Data + setup);
-                CloudParamEntity p = new CloudParamEntity { UserName = "clerk1" };
-                string[] defaults = { "filter_states=0,1,2", "filter_datetype=0", "filter_begdate=2026-01-01", "filter_enddate=2026-12-31" };
-                foreach (string pair in defaults.Concat(pairs))
-                {
-                    int equals = pair.IndexOf('=');
-                    p.Add(pair.Substring(0, equals), pair.Substring(equals + 1));
-                }
-                return Program.Run(db, form, method, p);
+                string[] defaults = { "--user", "clerk1", "filter_states=0,1,2", "filter_datetype=0", "filter_begdate=2026-01-01", "filter_enddate=2026-12-31" };
+                return Program.Run(db, form, method, Program.ReadParams(defaults.Concat(pairs).ToArray()));
             }
         }
 
