@@ -30,7 +30,6 @@ namespace RENVAREX.FormQuery.DataAccess
             LEFT JOIN dbo.u_form_ref d ON a.id = d.code          
             LEFT JOIN (
   select a.id,SUM(b.y_nums)-SUM(b.nums) tznums from u_indent a left join u_indentsub b on a.id=b.code
-  where a.cr_date between @begdate and @enddate
   group by a.id 
             ) main on a.id=main.id
             LEFT JOIN (
@@ -38,11 +37,9 @@ namespace RENVAREX.FormQuery.DataAccess
             INNER JOIN u_form_ref b ON b.code = a.id GROUP BY a.cz_id) e ON e.cz_id = a.id
             WHERE 1=1 and a.d_type=0");
             // Integer-only tokens keep the concatenated IN list to digits. An empty filter yields
-            // "in()" and fails.
-            string filter_states = string.Join(",", (p.Get("filter_states").Value ?? "").Split(',').Select(s => s.Trim()).Where(s => { int n; return int.TryParse(s, out n); }));
+            // "in(null)", which lists nothing.
+            string filter_states = string.Join(",", (p.Get("filter_states").Value ?? "").Split(',').Select(s => s.Trim()).Where(s => { int n; return int.TryParse(s, out n); }).DefaultIfEmpty("null"));
             sqb.AppendLine(string.Format(" and a.states in({0})", filter_states));
-            // The tznums subquery always bounds cr_date by @begdate and @enddate, whatever
-            // datetype is chosen, so those parameters must always be valid dates.
             if (p.Get("filter_datetype").AsInt32 == 0)
             {
                 sqb.AppendLine(" and a.cr_date between @begdate and @enddate");
@@ -78,8 +75,6 @@ namespace RENVAREX.FormQuery.DataAccess
             // At least one permitted style is required.
             sqb.AppendLine(" and a.id in(select code from dbo.u_indentstyle t1,##power@sty t2 where t1.style_id=t2.id and t2.selection=1 and t2.access=1)");
 
-            // begdate and enddate are needed even with no date filter, because the tznums join
-            // uses them.
             sqb.Execute(new
             {
                 begdate = p.Get("filter_begdate").Value,

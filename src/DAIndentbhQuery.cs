@@ -33,9 +33,9 @@ namespace RENVAREX.FormQuery.DataAccess
             INNER JOIN u_form_ref b ON b.code = a.id GROUP BY a.cz_id) e ON e.cz_id = a.id
             WHERE 1=1 and a.d_type=1");
             // Keeps only the pieces that parse as integers, so "1, 2,x" becomes "1,2" and only
-            // digits reach the concatenated IN list. An empty or null value gives "in()", which
-            // the statement cannot accept.
-            string filter_states = string.Join(",", (p.Get("filter_states").Value ?? "").Split(',').Select(s => s.Trim()).Where(s => { int n; return int.TryParse(s, out n); }));
+            // digits reach the concatenated IN list. An empty or null value gives "in(null)", which
+            // lists nothing.
+            string filter_states = string.Join(",", (p.Get("filter_states").Value ?? "").Split(',').Select(s => s.Trim()).Where(s => { int n; return int.TryParse(s, out n); }).DefaultIfEmpty("null"));
             sqb.AppendLine(string.Format(" and a.states in({0})", filter_states));
             // Datetype 0, 1 and 2 pick the created, checked and confirmed date. Any other value
             // applies no date filter.

@@ -32,8 +32,8 @@ namespace RENVAREX.FormQuery.DataAccess
             INNER JOIN u_form_ref b ON b.code = a.id GROUP BY a.cz_id) e ON e.cz_id = a.id
             WHERE 1=1 and a.d_type=3");
             // Non-integer pieces are dropped before concatenation, so only digits reach SQL. An
-            // empty filter yields "in()" and the query fails.
-            string filter_states = string.Join(",", (p.Get("filter_states").Value ?? "").Split(',').Select(s => s.Trim()).Where(s => { int n; return int.TryParse(s, out n); }));
+            // empty filter yields "in(null)", which lists nothing.
+            string filter_states = string.Join(",", (p.Get("filter_states").Value ?? "").Split(',').Select(s => s.Trim()).Where(s => { int n; return int.TryParse(s, out n); }).DefaultIfEmpty("null"));
             sqb.AppendLine(string.Format(" and a.states in({0})", filter_states));
             // Only datetype 0 to 2 filter by date. Other values leave the date range unused.
             if (p.Get("filter_datetype").AsInt32 == 0)

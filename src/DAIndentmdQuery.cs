@@ -32,8 +32,8 @@ namespace RENVAREX.FormQuery.DataAccess
             INNER JOIN u_form_ref b ON b.code = a.id GROUP BY a.cz_id) e ON e.cz_id = a.id
             WHERE 1=1 and a.d_type=4");
             // Only integer tokens survive, so " 1,a,3" gives "1,3". A null or empty value becomes
-            // "in()", which is invalid SQL.
-            string filter_states = string.Join(",", (p.Get("filter_states").Value ?? "").Split(',').Select(s => s.Trim()).Where(s => { int n; return int.TryParse(s, out n); }));
+            // "in(null)", which lists nothing.
+            string filter_states = string.Join(",", (p.Get("filter_states").Value ?? "").Split(',').Select(s => s.Trim()).Where(s => { int n; return int.TryParse(s, out n); }).DefaultIfEmpty("null"));
             sqb.AppendLine(string.Format(" and a.states in({0})", filter_states));
             // Values other than 0, 1 or 2 leave the date range unapplied.
             if (p.Get("filter_datetype").AsInt32 == 0)

@@ -32,8 +32,8 @@ namespace RENVAREX.FormQuery.DataAccess
             INNER JOIN u_form_ref b ON b.code = a.id GROUP BY a.cz_id) e ON e.cz_id = a.id
             WHERE 1=1 and a.d_type=2");
             // Tokens that are not integers are removed before being concatenated into SQL. An
-            // empty result produces "in()" and a SQL error.
-            string filter_states = string.Join(",", (p.Get("filter_states").Value ?? "").Split(',').Select(s => s.Trim()).Where(s => { int n; return int.TryParse(s, out n); }));
+            // empty result produces "in(null)", which lists nothing.
+            string filter_states = string.Join(",", (p.Get("filter_states").Value ?? "").Split(',').Select(s => s.Trim()).Where(s => { int n; return int.TryParse(s, out n); }).DefaultIfEmpty("null"));
             sqb.AppendLine(string.Format(" and a.states in({0})", filter_states));
             // Datetype selects which date column is bounded. Values outside 0 to 2 skip the date
             // filter.

@@ -24,8 +24,8 @@ namespace RENVAREX.FormQuery.DataAccess
                                          LEFT JOIN dbo.b_supplier b ON a.supplier_id  = b.id
                                          LEFT JOIN dbo.b_depot c ON a.depot_id = c.id  
                                          WHERE 1=1 ");
-            // Non-integers are removed before concatenation. An empty list gives "in()".
-            string filter_states = string.Join(",", (p.Get("filter_states").Value ?? "").Split(',').Select(s => s.Trim()).Where(s => { int n; return int.TryParse(s, out n); }));
+            // Non-integers are removed before concatenation. An empty list gives "in(null)".
+            string filter_states = string.Join(",", (p.Get("filter_states").Value ?? "").Split(',').Select(s => s.Trim()).Where(s => { int n; return int.TryParse(s, out n); }).DefaultIfEmpty("null"));
             // Starts with no space. This works because the base query ends with "1=1 ".
             sqb.AppendLine(string.Format("and a.states in({0})", filter_states));
             // Datetype 0 to 2 selects the date column. Other values apply no date range.

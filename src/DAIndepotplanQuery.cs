@@ -30,13 +30,11 @@ namespace RENVAREX.FormQuery.DataAccess
             left join dbo.b_supplier b on a.supplier_id = b.id
             --关联仓店档案表
             left join dbo.b_depot c on a.depot_id = c.id
-            --关联商品入库单主表
-            left join dbo.u_indepot d on a.id = d.cz_id
             left join dbo.u_form_refsub ufr ON ufr.code = a.id
             where 1=1");
-            // Only integer tokens are kept for the concatenated IN list. An empty list breaks the
-            // SQL.
-            string filter_states = string.Join(",", (p.Get("filter_states").Value ?? "").Split(',').Select(s => s.Trim()).Where(s => { int n; return int.TryParse(s, out n); }));
+            // Only integer tokens are kept for the concatenated IN list. An empty list gives
+            // "in(null)", which lists nothing.
+            string filter_states = string.Join(",", (p.Get("filter_states").Value ?? "").Split(',').Select(s => s.Trim()).Where(s => { int n; return int.TryParse(s, out n); }).DefaultIfEmpty("null"));
             sqb.AppendLine(string.Format(" and a.states in({0})", filter_states));
             // Other datetype values apply no date filter.
             if (p.Get("filter_datetype").AsInt32 == 0)

@@ -34,8 +34,8 @@ namespace RENVAREX.FormQuery.DataAccess
             group by a.id)h on a.id=h.id
             LEFT JOIN dbo.view_wms_states f ON f.wms_states = a.wms_states
             WHERE a.d_type in(0,1)");
-            // Keeps integer tokens only. An empty filter makes "in()" and the query fails.
-            string filter_states = string.Join(",", (p.Get("filter_states").Value ?? "").Split(',').Select(s => s.Trim()).Where(s => { int n; return int.TryParse(s, out n); }));
+            // Keeps integer tokens only. An empty filter makes "in(null)", which lists nothing.
+            string filter_states = string.Join(",", (p.Get("filter_states").Value ?? "").Split(',').Select(s => s.Trim()).Where(s => { int n; return int.TryParse(s, out n); }).DefaultIfEmpty("null"));
             sqb.AppendLine(string.Format(" and a.states in({0})", filter_states));
             // Datetype outside 0 to 2 skips date filtering.
             if (p.Get("filter_datetype").AsInt32 == 0)

@@ -29,8 +29,8 @@ namespace RENVAREX.FormQuery.DataAccess
             left join b_style d on c.style_id=d.id
             group by a.id)h on a.id=h.id
             WHERE 1=1");
-            // Only integers are joined into the IN list. An empty value yields "in()".
-            string filter_states = string.Join(",", (p.Get("filter_states").Value ?? "").Split(',').Select(s => s.Trim()).Where(s => { int n; return int.TryParse(s, out n); }));
+            // Only integers are joined into the IN list. An empty value yields "in(null)".
+            string filter_states = string.Join(",", (p.Get("filter_states").Value ?? "").Split(',').Select(s => s.Trim()).Where(s => { int n; return int.TryParse(s, out n); }).DefaultIfEmpty("null"));
             sqb.AppendLine(string.Format(" and a.states in({0})", filter_states));
             // Datetype picks the date column. Other values skip the filter.
             if (p.Get("filter_datetype").AsInt32 == 0)

@@ -13,7 +13,7 @@ namespace RENVAREX.FormQuery.DataAccess
         public String getMainTable(DbBase db, CloudParamEntity p)
         {
             SqlBuilderEntity build = new SqlBuilderEntity(db, p);
-            // cynums is the order quantity minus the u_plansked quantity linked by cz_id, with a
+            // cynums is the order quantity minus the u_plansked quantities linked by cz_id, with a
             // missing side counted as 0. Example: 100 ordered and 60 linked gives 40.
             build.AppendLine(@" SELECT ROW_NUMBER()OVER (ORDER BY a.crdate DESC ) system_xuhao , 
                                     a.*,b.s_name supplier_name,b.supplierid,
@@ -25,7 +25,7 @@ namespace RENVAREX.FormQuery.DataAccess
                                     FROM dbo.u_make a 
                                     LEFT JOIN dbo.b_supplier b ON a.supplier_id  = b.id
                                     LEFT JOIN dbo.b_depot c ON a.depot_id = c.id 
-                                    LEFT JOIN dbo.u_plansked d ON d.cz_id=a.id
+                                    LEFT JOIN (SELECT cz_id,SUM(znums) AS znums FROM dbo.u_plansked GROUP BY cz_id) d ON d.cz_id=a.id
                                     WHERE 1=1 ");
             //单据状态
             String n = p.Get("filter_states").Value;

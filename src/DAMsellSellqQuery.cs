@@ -46,7 +46,7 @@ WHERE a.sure > 0");
             if (i.Length == 1)
             {
                 // 0 means neither receive-checked nor receive-confirmed, 1 means getchk_sure = 1
-                // and 2 means get_sure = 1. Any other value adds no condition.
+                // and 2 means get_sure = 1. Any other value matches nothing (1=0).
                 switch (i[0].ToString())
                 {
                     case "0":
@@ -59,6 +59,7 @@ WHERE a.sure > 0");
                         build.AppendLine("get_sure = 1");
                         break;
                     default:
+                        build.AppendLine("1=0");
                         break;
                 }
             }
@@ -78,6 +79,7 @@ WHERE a.sure > 0");
                         build.AppendLine("get_sure = 1");
                         break;
                     default:
+                        build.AppendLine("1=0");
                         break;
                 }
                 switch (i[1].ToString())
@@ -95,8 +97,8 @@ WHERE a.sure > 0");
                         break;
                 }
             }
-            // Three values select all three conditions, whatever the values actually are.
-            if (i.Length == 3)
+            // Three or more values select all three conditions, whatever the values actually are.
+            if (i.Length >= 3)
             {
                 build.AppendLine("(getchk_sure = 0 AND get_sure = 0) OR getchk_sure = 1 OR get_sure = 1");
             }

@@ -14,7 +14,7 @@ namespace RENVAREX.FormQuery.DataAccess
         {
             SqlBuilderEntity build = new SqlBuilderEntity(db, p);
 
-            // cynums is the plan quantity minus the u_outdepot quantity linked by cz_id, with
+            // cynums is the plan quantity minus the u_outdepot quantities linked by cz_id, with
             // nulls counted as 0. Example: 100 minus 70 gives 30.
             build.AppendLine(@" 
 				    SELECT ROW_NUMBER()OVER (ORDER BY a.crdate DESC ) system_xuhao , 
@@ -27,7 +27,7 @@ namespace RENVAREX.FormQuery.DataAccess
                                          FROM dbo.u_outdepotplan a 
                                          LEFT JOIN dbo.b_supplier b ON a.supplier_id  = b.id
                                          LEFT JOIN dbo.b_depot c ON a.depot_id = c.id
-                                         LEFT JOIN dbo.u_outdepot d ON d.cz_id = a.id
+                                         LEFT JOIN (SELECT cz_id,SUM(znums) AS znums FROM dbo.u_outdepot GROUP BY cz_id) d ON d.cz_id = a.id
                                          WHERE 1=1");
 
             //单据状态

@@ -15,16 +15,16 @@ namespace RENVAREX.FormQuery.DataAccess
         {
             SqlBuilderEntity build = new SqlBuilderEntity(db, p);
             // fhcynums is the check quantity minus refnums from u_form_ref, and it becomes null
-            // when either side is null. shnums comes from u_outindent through u_outindentset, so
-            // several linked rows repeat the check.
+            // when either side is null. shnums sums u_outindent through u_outindentset, so the
+            // check is listed once.
             build.AppendLine(@"
             SELECT ROW_NUMBER()OVER(ORDER BY a.crdate DESC) AS system_xuhao,
             d.refnums AS fhnums ,(a.znums - d.refnums) AS fhcynums,b.depotid AS setdepotid,
             b.s_name AS setdepot_name,c.depotid AS depotid,c.s_name AS depot_name,a.*,gt.znums as shnums
             into @@temptable
             FROM dbo.u_outindentchk a
-            left join u_outindentset st on a.id=st.cz_id
-            left join u_outindent gt on st.id=gt.cz_id
+            left join (select st.cz_id,SUM(gt.znums) AS znums from u_outindentset st
+            inner join u_outindent gt on st.id=gt.cz_id group by st.cz_id) gt on a.id=gt.cz_id
             INNER JOIN dbo.b_depot b ON a.setdepot_id=b.id
             INNER JOIN dbo.b_depot c ON a.depot_id=c.id
             LEFT JOIN dbo.u_form_ref d ON a.id = d.code

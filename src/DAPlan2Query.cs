@@ -21,7 +21,7 @@ namespace RENVAREX.FormQuery.DataAccess
         {
             SqlBuilderEntity sb = new SqlBuilderEntity(db, p);
             // cynums is plan quantity minus made quantity, with NULLs as 0. Example: 200 planned
-            // and 150 made gives 50. The LEFT JOIN gives one row per matching u_make row.
+            // and 150 made gives 50. The made quantities are summed per plan.
             sb.AppendLine(@"SELECT ROW_NUMBER()OVER (ORDER BY a.crdate DESC ) system_xuhao , 
                                     a.*,b.s_name supplier_name,b.supplierid,
                                     c.depotid,c.s_name depot_name,
@@ -33,7 +33,7 @@ namespace RENVAREX.FormQuery.DataAccess
                                     FROM dbo.u_plan a 
                                     LEFT JOIN dbo.b_supplier b ON a.supplier_id  = b.id
                                     LEFT JOIN dbo.b_depot c ON a.depot_id = c.id
-                                     LEFT JOIN dbo.u_make d ON d.cz_id=a.id
+                                     LEFT JOIN (SELECT cz_id,SUM(znums) AS znums FROM dbo.u_make GROUP BY cz_id) d ON d.cz_id=a.id
                                     WHERE 1=1 ");
 
             //单据状态

@@ -44,9 +44,9 @@ namespace RENVAREX.FormQuery.DataAccess
 
             //单据状态
             string filter_state = SqlFilterHelper.ToIntList(p.Get("filter_states").Value);
-            // This filters on a.states from u_sell, not on the pick states column shown in the
-            // list.
-            sb.AppendLine(string.Format(@" and a.states in({0})", filter_state));
+            // This filters on the pick states column shown in the list, not on a.states from
+            // u_sell.
+            sb.AppendLine(string.Format(@" and ISNULL(e.states,0) in({0})", filter_state));
 
             //日期类型为创建日期
             if (p.Get("filter_datetype").AsInt32 == 0)

@@ -16,7 +16,7 @@ namespace RENVAREX.FormQuery.DataAccess
             // Only items that parse as integers are kept, so the result can be placed straight
             // into an SQL IN list. Example: "1, 2,x" gives "1,2".
             List<String> items = new List<String>();
-            // A null value gives an empty string.
+            // A null value, or one with no integers, gives "null", which matches no state.
             if (value != null)
             {
                 foreach (String item in value.Split(','))
@@ -29,7 +29,7 @@ namespace RENVAREX.FormQuery.DataAccess
                     }
                 }
             }
-            return String.Join(",", items.ToArray());
+            return items.Count > 0 ? String.Join(",", items.ToArray()) : "null";
         }
     }
 }

@@ -29,8 +29,8 @@ namespace RENVAREX.FormQuery.DataAccess
                 }
             }
             // The result is rebuilt from parsed ints, so it holds only digits, minus signs and
-            // commas. Example: "'1', 2,x" gives "1,2".
-            return string.Join(",", items.ToArray());
+            // commas, or is "null" when none parse. Example: "'1', 2,x" gives "1,2".
+            return items.Count > 0 ? string.Join(",", items.ToArray()) : "null";
         }
     }
 }

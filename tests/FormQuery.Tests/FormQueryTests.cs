@@ -36,7 +36,7 @@ namespace FormQuery.Tests
             { "DAInventorymainQuery", "GetMainTable", "8,3,2,1", "damount", ",,,10" },
             { "DAInventorystockQuery", "GetMainTable", "58,53,52,51,8,3,2,1", "sty_j_cost", ",,,,,,,15" },
             { "DAInventorystyleQuery", "GetMainTable", "58,53,52,51", null, null },
-            { "DAMakeQuery", "getMainTable", "2,1", "cynums", "20,6" },
+            { "DAMakeQuery", "getMainTable", "2,1", "cynums", "20,4" },
             { "DAMoveQuery", "GetMianTable", "2,1", "dscynums", "-20,15" },
             { "DAMoveSellqQuery", "GetMianTable", "2", "dscynums", "-20" },
             { "DAMoveplanQuery", "GetMianTable", "2,1", "dfcynums", "20,6" },
@@ -44,13 +44,13 @@ namespace FormQuery.Tests
             { "DAMsellQuery", "GetMianTable", "2,1", "dscynums", "20,6" },
             { "DAMsellSellqQuery", "GetMianTable", "6,2", "dscynums", "-60,-20" },
             { "DAOutdepotQuery", "GetMainTable", "2,1", null, null },
-            { "DAOutdepotplanQuery", "GetMainTable", "2,1", "cynums", "20,6" },
+            { "DAOutdepotplanQuery", "GetMainTable", "2,1", "cynums", "20,4" },
             { "DAOutindentQuery", "GetMainTable", "2,1", "fcfs_nums", ",4" },
             { "DAOutindentchkQuery", "GetMainTable", "2,1", "fhcynums", ",6" },
             { "DAOutindentsetQuery", "GetMainTable", "2,1", "shcynums", "20,6" },
             { "DAOutindentsqQuery", "GetMainTable", "2,1", "spcynums", "20,6" },
             { "DAPlanQuery", "getMainTable", "2,1", null, null },
-            { "DAPlan2Query", "GetMainTable", "2,1", "cynums", "20,6" },
+            { "DAPlan2Query", "GetMainTable", "2,1", "cynums", "20,4" },
             { "DAPlanskedQuery", "GetMainTable", "2,1", "cynums", "20,6" },
             { "DAQuotaQuery", "GetMainTable", "2,1", "pfcynums", "20,6" },
             { "DASellfhQuery", "GetMainTable", "2,1", "sfcynums", "20,6" },
@@ -182,7 +182,8 @@ namespace FormQuery.Tests
         }
 
         /// <summary>
-        /// Only integers reach the IN list; SqlFilterHelper also takes quoted ones.
+        /// Only integers reach the IN list, and none lists nothing; SqlFilterHelper also takes quoted
+        /// ones.
         /// </summary>
         [Theory]
         [MemberData(nameof(StatesListForms))]
@@ -191,10 +192,12 @@ namespace FormQuery.Tests
             List<int> all = Ids(form, method);
             List<int> listed = Ids(form, method, "filter_states= 1 ,x,'2'");
             Assert.Equal(QuotedStatesForms.Contains(form) ? all : all.Where(id => id % 10 != 2), listed);
+            Assert.Empty(Ids(form, method, "filter_states=x"));
         }
 
         /// <summary>
-        /// 0 is neither checked nor received (document 2), 1 checked (6), 2 received (7).
+        /// 0 is neither checked nor received (document 2), 1 checked (6), 2 received (7); another
+        /// value matches nothing, and three or more values match all.
         /// </summary>
         [Theory]
         [InlineData("0", "2")]
@@ -203,9 +206,33 @@ namespace FormQuery.Tests
         [InlineData("2,1", "7,6")]
         [InlineData("1,0", "6,2")]
         [InlineData("0,1,2", "7,6,2")]
+        [InlineData("", "")]
+        [InlineData("5,1", "6")]
+        [InlineData("0,1,2,0", "7,6,2")]
         public void SellqStatesPickReceivingConditions(string states, string ids)
         {
             Assert.Equal(ids, string.Join(",", Ids("DAMsellSellqQuery", "GetMianTable", "filter_datetype=9", "filter_states=" + states)));
+        }
+
+        /// <summary>
+        /// tznums is the order's own whatever date the list is filtered on: order 1, created in 2026,
+        /// checked in 2025.
+        /// </summary>
+        [Fact]
+        public void IndentTznumsIgnoresTheDateFilter()
+        {
+            DataTable table = Call("", "DAIndentQuery", "GetMainTable", "filter_datetype=1", "filter_begdate=2025-01-01", "filter_enddate=2025-12-31");
+            Assert.Equal("1 5", string.Join(",", table.Rows.Cast<DataRow>().Select(row => row["id"] + " " + row["tznums"])));
+        }
+
+        /// <summary>
+        /// The picking list filters the pick state that it shows: sale 1 (state 1) picked as 3.
+        /// </summary>
+        [Fact]
+        public void PickingListFiltersThePickState()
+        {
+            DataTable table = Call("update dbo.u_sellpick set states = 3 where code = 1", "DASellsfhQuery", "GetMainTable", "filter_states=3,2");
+            Assert.Equal("2 2,1 3", string.Join(",", table.Rows.Cast<DataRow>().Select(row => row["id"] + " " + row["states"])));
         }
 
         /// <summary>

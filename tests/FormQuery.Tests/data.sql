@@ -65,17 +65,21 @@ insert into dbo.b_merchant (id, merchantid, s_name) values (1, 'M1', 'Merchant 1
 insert into dbo.view_wms_states (wms_states, wms_name) values (3, 'picked');
 
 -- What document 1 of each d_type has done: 4 of 10 in every step, and linked documents of 4 (a
--- transfer plan of 25 for transfer 1).
+-- transfer plan of 25 for transfer 1); plans 1 have a second linked document of 2, receipt plan 1
+-- two receipts, and check 1 two receipt steps with transfer orders of 3 and 2.
 insert into dbo.u_form_ref (code, refnums) select id, 4 from doc where n = 1;
 insert into dbo.u_form_refsub (code, ckrk_nums, kqfs_nums, mvfc_nums, phfc_nums, sczd_nums, thfc_nums, thsh_nums, thsp_nums)
 select id, 4, 4, 4, 4, 4, 4, 4, 4 from doc where n = 1;
-insert into dbo.u_plansked (id, cz_id, znums) values (100, 1, 4);
-insert into dbo.u_outdepot (id, cz_id, znums) values (100, 1, 4);
-insert into dbo.u_make (id, cz_id, znums) values (100, 1, 4);
+insert into dbo.u_plansked (id, cz_id, znums) values (100, 1, 4), (101, 1, 2);
+insert into dbo.u_outdepot (id, cz_id, znums) values (100, 1, 4), (101, 1, 2);
+insert into dbo.u_make (id, cz_id, znums) values (100, 1, 4), (101, 1, 2);
+insert into dbo.u_indepot (id, cz_id) values (100, 1), (101, 1);
+insert into dbo.u_outindentset (id, cz_id) values (100, 1), (101, 1);
+insert into dbo.u_outindent (id, cz_id, znums) values (100, 100, 3), (101, 101, 2);
 insert into dbo.u_moveplan (id, znums) values (100, 25);
 update dbo.u_move set cz_id = 100 where id = 1;
 insert into dbo.u_tmtake (code, d_nums) values (1, 3), (1, 1);
-insert into dbo.u_sellpick (code, box_nums, states) values (1, 4, 1);
+insert into dbo.u_sellpick (code, box_nums, states) values (1, 4, 1), (2, null, 2), (6, null, 9);
 insert into dbo.u_indentsub (code, nums, y_nums) values (1, 2, 5), (1, 1, 3);
 insert into dbo.u_inventorysub (code, clothing_id, dnums, nums, x_price) values (1, 1, 2, 1, 3), (1, 1, 1, 2, 4);
 
