@@ -65,8 +65,9 @@ insert into dbo.b_merchant (id, merchantid, s_name) values (1, 'M1', 'Merchant 1
 insert into dbo.view_wms_states (wms_states, wms_name) values (3, 'picked');
 
 -- What document 1 of each d_type has done: 4 of 10 in every step, and linked documents of 4 (a
--- transfer plan of 25 for transfer 1); plans 1 have a second linked document of 2, receipt plan 1
--- two receipts, and check 1 two receipt steps with transfer orders of 3 and 2.
+-- transfer plan of 25 for transfer 1). Production plan 1, production order 1 and outbound plan 1
+-- each have a second linked document of 2, receipt plan 1 two receipts, and check 1 two receipt
+-- steps with transfer orders of 3 and 2.
 insert into dbo.u_form_ref (code, refnums) select id, 4 from doc where n = 1;
 insert into dbo.u_form_refsub (code, ckrk_nums, kqfs_nums, mvfc_nums, phfc_nums, sczd_nums, thfc_nums, thsh_nums, thsp_nums)
 select id, 4, 4, 4, 4, 4, 4, 4, 4 from doc where n = 1;
