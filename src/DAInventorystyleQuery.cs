@@ -29,9 +29,9 @@ namespace RENVAREX.FormQuery.DataAccess
             INNER JOIN dbo.b_depot c ON a.depot_id=c.id
             WHERE a.d_type=5");
 
-            String n = p.Get("filter_states").Value;
+            String filter_states = p.Get("filter_states").Value;
             // The states text is reduced to integers before it is formatted into the SQL.
-            build.AppendLine(String.Format(" and a.states in({0})", FilterHelper.ToIntList(n)));
+            build.AppendLine(String.Format(" and a.states in({0})", FilterHelper.ToIntList(filter_states)));
             // filter_datetype picks the date column: 0 is creation, 1 is check and 2 is
             // confirmation. Any other value applies no date filter.
             if (p.Get("filter_datetype").AsInt32 == 0)

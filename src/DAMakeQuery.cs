@@ -28,9 +28,9 @@ namespace RENVAREX.FormQuery.DataAccess
                                     LEFT JOIN (SELECT cz_id,SUM(znums) AS znums FROM dbo.u_plansked GROUP BY cz_id) d ON d.cz_id=a.id
                                     WHERE 1=1 ");
             //单据状态
-            String n = p.Get("filter_states").Value;
+            String filter_states = p.Get("filter_states").Value;
             // Only integer state values reach the IN list.
-            build.AppendLine(String.Format(" and a.states in({0})", FilterHelper.ToIntList(n)));
+            build.AppendLine(String.Format(" and a.states in({0})", FilterHelper.ToIntList(filter_states)));
             // filter_datetype 0, 1 or 2 selects creation, check or confirmation date. Other values
             // skip the date filter.
             if (p.Get("filter_datetype").AsInt32 == 0)

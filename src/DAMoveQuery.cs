@@ -38,9 +38,9 @@ namespace RENVAREX.FormQuery.DataAccess
                                         LEFT JOIN u_logistics exm on a.id=exm.code
                                         WHERE 1=1");
             //单据状态
-            String n = p.Get("filter_states").Value;
+            String filter_states = p.Get("filter_states").Value;
             // States are reduced to integers before they are formatted into the SQL.
-            build.AppendLine(String.Format("and a.states in({0})", FilterHelper.ToIntList(n)));
+            build.AppendLine(String.Format("and a.states in({0})", FilterHelper.ToIntList(filter_states)));
             // filter_datetype 0, 1 or 2 selects creation, check or confirmation. Other values skip
             // the date filter.
             if (p.Get("filter_datetype").AsInt32 == 0)

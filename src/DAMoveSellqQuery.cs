@@ -37,9 +37,9 @@ namespace RENVAREX.FormQuery.DataAccess
 										LEFT JOIN dbo.u_moveplan g ON g.id = a.cz_id
                                         WHERE a.get_sure = 1");
             //单据状态
-            String n = p.Get("filter_states").Value;
+            String filter_states = p.Get("filter_states").Value;
             // Only integer state values are formatted into the IN list.
-            build.AppendLine(String.Format("and a.states in({0})", FilterHelper.ToIntList(n)));
+            build.AppendLine(String.Format("and a.states in({0})", FilterHelper.ToIntList(filter_states)));
             // The date column depends on filter_datetype: 0 is creation, 1 is check and 2 is
             // confirmation.
             if (p.Get("filter_datetype").AsInt32 == 0)

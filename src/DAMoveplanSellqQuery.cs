@@ -41,9 +41,9 @@ namespace RENVAREX.FormQuery.DataAccess
                                         WHERE a.d_type = 1 ");
 
             //单据状态
-            String n = p.Get("filter_states").Value;
+            String filter_states = p.Get("filter_states").Value;
             // States are reduced to integers before they are placed in the SQL.
-            build.AppendLine(String.Format("and a.states in({0})", FilterHelper.ToIntList(n)));
+            build.AppendLine(String.Format("and a.states in({0})", FilterHelper.ToIntList(filter_states)));
             // filter_datetype 0, 1 or 2 selects the creation, check or confirmation date. Other
             // values leave the date unfiltered.
             if (p.Get("filter_datetype").AsInt32 == 0)

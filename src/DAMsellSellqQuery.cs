@@ -35,19 +35,19 @@ LEFT JOIN dbo.u_form_ref d ON a.id = d.code
 LEFT JOIN dbo.view_wms_states f ON f.wms_states = a.wms_states
 LEFT JOIN dbo.u_moveplan g ON g.id = a.cz_id
 WHERE a.sure > 0");
-            String n = p.Get("filter_states").Value;
+            String filter_states = p.Get("filter_states").Value;
             // Here states are not used as an IN list. Each selected value maps to a receiving
             // condition, and the conditions are ORed together.
-            String[] i = n.Split(',');
+            String[] states = filter_states.Split(',');
 
             // Every state condition sits inside these parentheses, so the OR terms do not escape
             // the AND chain.
             build.AppendLine("AND (");
-            if (i.Length == 1)
+            if (states.Length == 1)
             {
                 // 0 means neither receive-checked nor receive-confirmed, 1 means getchk_sure = 1
                 // and 2 means get_sure = 1. Any other value matches nothing (1=0).
-                switch (i[0].ToString())
+                switch (states[0])
                 {
                     case "0":
                         build.AppendLine("(getchk_sure = 0 AND get_sure = 0)");
@@ -65,9 +65,9 @@ WHERE a.sure > 0");
             }
             // With two values, the second is ORed onto the first. Example: "0,2" gives unreceived
             // OR get_sure = 1.
-            if (i.Length == 2)
+            if (states.Length == 2)
             {
-                switch (i[0].ToString())
+                switch (states[0])
                 {
                     case "0":
                         build.AppendLine("(getchk_sure = 0 AND get_sure = 0)");
@@ -82,7 +82,7 @@ WHERE a.sure > 0");
                         build.AppendLine("1=0");
                         break;
                 }
-                switch (i[1].ToString())
+                switch (states[1])
                 {
                     case "0":
                         build.AppendLine("OR (getchk_sure = 0 AND get_sure = 0)");
@@ -98,7 +98,7 @@ WHERE a.sure > 0");
                 }
             }
             // Three or more values select all three conditions, whatever the values actually are.
-            if (i.Length >= 3)
+            if (states.Length >= 3)
             {
                 build.AppendLine("(getchk_sure = 0 AND get_sure = 0) OR getchk_sure = 1 OR get_sure = 1");
             }

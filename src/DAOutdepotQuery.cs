@@ -31,9 +31,9 @@ namespace RENVAREX.FormQuery.DataAccess
                                          WHERE 1=1");
 
             //单据状态
-            String n = p.Get("filter_states").Value;
+            String filter_states = p.Get("filter_states").Value;
             // Only integer state values reach the IN list.
-            build.AppendLine(String.Format("and a.states in({0})", FilterHelper.ToIntList(n)));
+            build.AppendLine(String.Format("and a.states in({0})", FilterHelper.ToIntList(filter_states)));
             // filter_datetype selects the date column: 0 is creation, 1 is check and 2 is
             // confirmation.
             if (p.Get("filter_datetype").AsInt32 == 0)

@@ -31,9 +31,9 @@ namespace RENVAREX.FormQuery.DataAccess
                                          WHERE 1=1");
 
             //单据状态
-            String n = p.Get("filter_states").Value;
+            String filter_states = p.Get("filter_states").Value;
             // States are reduced to integers before they go into the SQL.
-            build.AppendLine(String.Format("and a.states in({0})", FilterHelper.ToIntList(n)));
+            build.AppendLine(String.Format("and a.states in({0})", FilterHelper.ToIntList(filter_states)));
             // filter_datetype 0, 1 or 2 selects creation, check or confirmation. Other values
             // apply no date filter.
             if (p.Get("filter_datetype").AsInt32 == 0)
