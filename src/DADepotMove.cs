@@ -45,8 +45,7 @@ dep.s_name,b.code,col.colorid,s1.showorder,s1.sizeid;
             db.AddParameterKeyList("@type_table", dt);
             sqb.Execute();
             // The caller gets a select statement over the temporary table rather than rows.
-            string sql = "select * from " + sqb.TableName;
-            return sql;
+            return "select * from " + sqb.TableName;
         }
     }
 }

@@ -43,8 +43,7 @@ dep.s_name,b.code,col.colorid,s1.showorder,s1.sizeid;
             db.AddParameterKeyList("@type_table", dt);
             sqb.Execute();
             // Returns a statement that reads the temporary table, not the table name alone.
-            string sql = "select * from " + sqb.TableName;
-            return sql;
+            return "select * from " + sqb.TableName;
         }
     }
 }

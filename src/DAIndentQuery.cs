@@ -13,7 +13,6 @@ namespace RENVAREX.FormQuery.DataAccess
     {
         public string GetMainTable(DbBase db, CloudParamEntity p)
         {
-            string sql;
             SqlBuilderEntity sqb = new SqlBuilderEntity(db, p);
             sqb.AppendLine(@"
             SELECT ROW_NUMBER()OVER(ORDER BY a.crdate DESC) AS system_xuhao,
@@ -82,8 +81,7 @@ namespace RENVAREX.FormQuery.DataAccess
                 filter_search_text = p.Get("filter_search_text").Value,
                 username = p.UserName,
             });
-            sql = sqb.TableName;
-            return sql;
+            return sqb.TableName;
         }
     }
 }

@@ -13,7 +13,6 @@ namespace RENVAREX.FormQuery.DataAccess
     {
 		public string GetMainTable(DbBase db, CloudParamEntity p)
         {
-            string sql;
             SqlBuilderEntity sqb = new SqlBuilderEntity(db, p);
             sqb.AppendLine(@"SELECT ROW_NUMBER()OVER (ORDER BY a.crdate DESC ) system_xuhao , 
                                          a.*,b.s_name supplier_name,b.supplierid,
@@ -61,8 +60,7 @@ namespace RENVAREX.FormQuery.DataAccess
                 enddate = p.Get("filter_enddate").Value,
                 username = p.UserName,
             });
-            sql = sqb.TableName;
-            return sql;
+            return sqb.TableName;
         }
     }
 }

@@ -12,7 +12,6 @@ namespace RENVAREX.FormQuery.DataAccess
     {
         public string GetMainTable(DbBase db, CloudParamEntity p)
         {
-            string sql;
             SqlBuilderEntity sqb = new SqlBuilderEntity(db, p);
             // cynums treats a missing plan or received total as 0. A plan of 100 with 60 received
             // gives 40.
@@ -81,8 +80,7 @@ namespace RENVAREX.FormQuery.DataAccess
                 filter_search_text = p.Get("filter_search_text").Value,
                 username = p.UserName,
             });
-            sql = sqb.TableName;
-            return sql;
+            return sqb.TableName;
         }
     }
 }

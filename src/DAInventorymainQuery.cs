@@ -12,7 +12,6 @@ namespace RENVAREX.FormQuery.DataAccess
     {
         public string GetMainTable(DbBase db, CloudParamEntity p)
         {
-            string sql;
             SqlBuilderEntity sqb = new SqlBuilderEntity(db, p);
             // damount sums dnums times x_price per count. A count with no lines gets NULL rather
             // than 0.
@@ -80,8 +79,7 @@ namespace RENVAREX.FormQuery.DataAccess
                 filter_search_text = p.Get("filter_search_text").Value,
                 username = p.UserName,
             });
-            sql = sqb.TableName;
-            return sql;
+            return sqb.TableName;
         }
     }
 }
